@@ -29,7 +29,6 @@ namespace ObneRel.Views
             Settings = _settingsService.LoadSettings();
             var VM = new MainViewModel();
             DataContext = VM;
-            VM.SelectedPage = VM.Pages.FirstOrDefault();
             VM.PropertyChanged += (s, e) =>
             {
                 if (e.PropertyName == nameof(MainViewModel.SelectedPageInstance))
@@ -55,6 +54,7 @@ namespace ObneRel.Views
             {
                 ZoomScale.Text = m.Value ?? "";
             });
+            VM.SelectedPage = VM.Pages.FirstOrDefault();
             Loaded += (s, e) =>
             {
                 // Folders and databases are created before the update check starts.

@@ -1,6 +1,5 @@
 #pragma warning disable CS8625
 using CommunityToolkit.Mvvm.Messaging;
-using ObneRel.Messages;
 using ObneRel.Models;
 using ObneRel.ViewModels;
 using ObneRel.Views;

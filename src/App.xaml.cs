@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ObneRel
+{
+    public partial class App : Application
+    {
+    }
+}
