@@ -588,7 +588,7 @@ namespace ObneRel.ViewModels
                 // The keyword is passed as a parameter, but any % or _ the user types still acts
                 // as a LIKE wildcard.
                 string query = "SELECT * FROM Table_Address WHERE 住所 LIKE '%' || @keyword || '%'";
-                var parameters = new Dictionary<string, object> { { "@keyword", value } };
+                var parameters = new Dictionary<string, object> { { "@keyword", value ?? "" } };
                 var data = _databaseService.LoadData_Address(query, AddressBookPath, parameters);
 
                 // UI スレッドで ObservableCollection を更新
