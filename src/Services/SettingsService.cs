@@ -17,8 +17,9 @@ namespace ObneRel.Services
         {
             try
             {
-                if (File.Exists(SettingsFilePath))
-                    return JsonSerializer.Deserialize<AppSettings>(File.ReadAllText(SettingsFilePath)) ?? new AppSettings();
+                // ReadWrite: the theme watcher reads while the UI thread may be saving
+                using var stream = new FileStream(SettingsFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                return JsonSerializer.Deserialize<AppSettings>(stream) ?? new AppSettings();
             }
             catch (Exception ex) when (ex is IOException or JsonException or UnauthorizedAccessException)
             {
