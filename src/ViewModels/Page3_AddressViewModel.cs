@@ -26,7 +26,7 @@ namespace ObneRel.ViewModels
         public AppSettings Settings { get; private set; }
         private readonly SettingsService _settingsService = SettingsService.Instance;
 
-        private readonly string AddressBookPath;
+        private string AddressBookPath;
 
         [ObservableProperty]
         private double zoomScale;
@@ -54,6 +54,13 @@ namespace ObneRel.ViewModels
             AddressBookPath = Settings.AddressBookPath;
             AddressBookCreationTime = Settings.AddressBookCreationTime;
             ZoomScale = Settings.ZoomScale;
+
+            // 設定で使用中の住所録が変わったら、その住所録を読み直す
+            WeakReferenceMessenger.Default.Register<DatabaseChangedMessage>(this, (r, m) =>
+            {
+                AddressBookPath = _settingsService.LoadSettings().AddressBookPath;
+                Reload();
+            });
 
             // A constructor cannot await, so the load is started without awaiting it and
             // AddressData fills after construction returns.
@@ -154,6 +161,7 @@ namespace ObneRel.ViewModels
                         AddressBookCreationTime = creationTime.ToString("yyyy/MM/dd");
 
                         // 住所録作成時間保存
+                        Settings = _settingsService.LoadSettings();
                         Settings.AddressBookCreationTime = creationTime.ToString("yyyy/MM/dd");
                         // In a custom format, "/" is the culture's date separator, so the stored
                         // text can differ between machines.
@@ -387,6 +395,7 @@ namespace ObneRel.ViewModels
                         AddressBookCreationTime = creationTime.ToString("yyyy/MM/dd");
 
                         // 住所録作成時間保存
+                        Settings = _settingsService.LoadSettings();
                         Settings.AddressBookCreationTime = creationTime.ToString("yyyy/MM/dd");
                         _settingsService.SaveSettings(Settings);
 
@@ -559,6 +568,7 @@ namespace ObneRel.ViewModels
         /// </summary>
         partial void OnZoomScaleChanged(double value)
         {
+            Settings = _settingsService.LoadSettings();
             Settings.ZoomScale = value;
             _settingsService.SaveSettings(Settings);
 

@@ -50,6 +50,7 @@ namespace ObneRel.ViewModels
             settings.AddressBookPath = Path.Combine(_folder, value);
             _settingsService.SaveSettings(settings);
             WeakReferenceMessenger.Default.Send(new SelectedFileChangedMessage(value));
+            WeakReferenceMessenger.Default.Send(new DatabaseChangedMessage());
         }
 
         [RelayCommand]
