@@ -13,7 +13,7 @@ public sealed class DatabaseServiceTests : IDisposable
     private string DbPath(string name) => Path.Combine(_folder, name);
 
     /// <summary>Fills the address book with the INSERT that Page3_AddressViewModel's imports use.</summary>
-    private static void Insert(string dbPath, params (string Id, string Address, string Kana)[] rows)
+    internal static void Insert(string dbPath, params (string Id, string Address, string Kana)[] rows)
     {
         using var conn = new SQLiteConnection($"Data Source={dbPath};Version=3;");
         conn.Open();
