@@ -67,15 +67,22 @@ namespace ObneRel.ViewModels
             LoadDataAsync();
         }
 
+        // Each load and search takes a number; only the latest one fills the list, so an older
+        // query that finishes later cannot overwrite it.
+        private int _loadVersion;
+
         // データベース読込 Task
         public async Task LoadDataAsync()
         {
+            var version = ++_loadVersion;
             string query = "SELECT * FROM Table_Address";
 
             var parameters = new Dictionary<string, object>();
             var result = await Task.Run(() =>
                 _databaseService.LoadData_Address(query, AddressBookPath, parameters));
 
+            if (version != _loadVersion)
+                return;
             AddressData.Clear();
             foreach (var item in result)
                 AddressData.Add(item);
@@ -593,6 +600,7 @@ namespace ObneRel.ViewModels
         {
             // The query runs off the UI thread. The bound ObservableCollection may only be changed
             // on the UI thread, hence Dispatcher.Invoke.
+            var version = ++_loadVersion;
             Task.Run(() =>
             {
                 // The keyword is passed as a parameter, but any % or _ the user types still acts
@@ -604,6 +612,8 @@ namespace ObneRel.ViewModels
                 // UI スレッドで ObservableCollection を更新
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
+                    if (version != _loadVersion)
+                        return;
                     AddressData.Clear();
                     foreach (var item in data)
                         AddressData.Add(item);

@@ -105,6 +105,37 @@ public sealed class AddressViewModelTests : ViewModelTestBase
     }
 
     [Fact]
+    public void Search_ShowsTheLatestKeyword_AndReloadListsAll()
+    {
+        DatabaseServiceTests.Insert(AddressBook, ("0001001", "北海道札幌市", "ホッカイドウサッポロシ"), ("0002001", "東京都千代田区", "トウキョウトチヨダク"));
+        var vm = new Page3_AddressViewModel();
+        WaitUntil(() => vm.AddressCount == 2);
+
+        // 先に打った語の結果が後から届く
+        using var first = new ManualResetEventSlim();
+        int started = 0, done = 0;
+        System.Windows.Threading.Dispatcher.Around = a =>
+        {
+            if (Interlocked.Increment(ref started) == 1)
+                first.Wait();
+            a();
+            Interlocked.Increment(ref done);
+        };
+        vm.SearchText = "北海道";
+        WaitUntil(() => started == 1);
+        vm.SearchText = "東京都";
+        WaitUntil(() => done == 1);
+        first.Set();
+        WaitUntil(() => done == 2);
+        Assert.Equal(new[] { "0002001" }, vm.AddressData.Select(a => a.MachiazaId));
+
+        System.Windows.Threading.Dispatcher.Around = null;
+        vm.ReloadCommand.Execute(null);
+        WaitUntil(() => vm.AddressCount == 2);
+        Assert.Null(vm.SearchText);
+    }
+
+    [Fact]
     public async Task AddressBookChosenOnSettings_IsListedAndImportedInto_AndAZoomKeepsIt()
     {
         var kyoto = Book("Kyoto.db");

@@ -34,6 +34,7 @@ public abstract class ViewModelTestBase : IDisposable
         DatabaseService.CreateDatabaseNGDictionary(settings.NGDictionaryPath);
         DialogHost.Answer = null;
         CommonOpenFileDialog.NextFile = null;
+        System.Windows.Threading.Dispatcher.Around = null;
     }
 
     public void Dispose()

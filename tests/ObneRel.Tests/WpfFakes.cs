@@ -18,7 +18,10 @@ namespace System.Windows.Threading
 {
     public class Dispatcher
     {
-        public void Invoke(Action action) => action();
+        /// <summary>Runs each invoked action in its place, on the caller's thread; a test can hold one back with it.</summary>
+        public static Action<Action>? Around { get; set; }
+
+        public void Invoke(Action action) => (Around ?? (a => a()))(action);
     }
 }
 
