@@ -158,8 +158,8 @@ public partial class Page1_Worker : Page
 
             foreach (var worker in viewModel.NewWokerData)
             {
-                // Values are joined with no quoting, so a comma or line break inside a field
-                // shifts the columns of that row in the saved file.
+                // A value that contains a comma, quote or line break is quoted, so the columns of
+                // that row stay in place in the saved file.
                 var line = string.Join(",", new[]
                 {
                     worker.Type,
@@ -174,14 +174,22 @@ public partial class Page1_Worker : Page
                     worker.Z1code,
                     worker.Z2code,
                     worker.Z3code
-                });
+                }.Select(Helper.CsvHelper.Field));
                 sb.AppendLine(line);
             }
 
             // Shift_JIS で保存（APIの要件があれば UTF-8 等に変更可）
             System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             var encoding = System.Text.Encoding.GetEncoding(932); // CP932
-            System.IO.File.WriteAllText(saveFileDialog.FileName, sb.ToString(), encoding);
+            try
+            {
+                System.IO.File.WriteAllText(saveFileDialog.FileName, sb.ToString(), encoding);
+            }
+            catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+            {
+                viewModel.SnackbarMessageQueue.Enqueue("CSVを保存できませんでした: " + ex.Message);
+                return;
+            }
 
             viewModel.SnackbarMessageQueue.Enqueue("CSVを保存しました。");
         }

@@ -306,9 +306,9 @@ namespace ObneRel.Views
 
                 foreach (var row in viewModel.NewVehicleData)
                 {
-                    // Fields are joined without quoting, so a value that contains a comma or a
-                    // line break shifts or splits the columns of that row.
-                    string line = string.Join(",",
+                    // A value that contains a comma, quote or line break is quoted, so the
+                    // columns of that row stay in place.
+                    string line = string.Join(",", new[] {
                         row.Type,
                         row.CarNo,
                         row.CarType,
@@ -320,7 +320,7 @@ namespace ObneRel.Views
                         row.Owner,
                         row.Purpose,
                         row.Gcode
-                    );
+                    }.Select(Helper.CsvHelper.Field));
                     csvContent.AppendLine(line);
                 }
 
@@ -329,7 +329,15 @@ namespace ObneRel.Views
                 var enc = Encoding.GetEncoding(932);
 
                 // ☆ファイルに出力
-                File.WriteAllText(dialog.FileName, csvContent.ToString(), enc);
+                try
+                {
+                    File.WriteAllText(dialog.FileName, csvContent.ToString(), enc);
+                }
+                catch (Exception ex) when (ex is IOException or UnauthorizedAccessException)
+                {
+                    viewModel.SnackbarMessageQueue.Enqueue("CSVを保存できませんでした: " + ex.Message);
+                    return;
+                }
                 viewModel.SnackbarMessageQueue.Enqueue($"CSVを保存しました。");
             }
         }
