@@ -25,8 +25,9 @@ namespace ObneRel.Views
         {
             // 更新の有無を確認
             AutoUpdater.Start("https://updates.example/App/ObneRel/Version.xml");
-            // Each Loaded of this page adds the handler again, so OnCheckForUpdate can run several
-            // times for one check.
+            // The page is kept and loaded again on each visit, so the handler is removed before it
+            // is added: it stays added once, and the download button's removal takes it off.
+            AutoUpdater.CheckForUpdateEvent -= OnCheckForUpdate;
             AutoUpdater.CheckForUpdateEvent += OnCheckForUpdate;
 
             // バージョン情報を Txt_Version に表示
