@@ -198,8 +198,9 @@ namespace ObneRel.Views
 
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
-            // A maximized state is stored as Normal, so the window never reopens maximized.
-            var wINow = WindowState == WindowState.Maximized ? WindowState.Normal : WindowState;
+            // A maximized or minimized state is stored as Normal, so the window never reopens
+            // maximized or minimized.
+            var wINow = WindowState == WindowState.Maximized || WindowState == WindowState.Minimized ? WindowState.Normal : WindowState;
             // RestoreBounds holds the normal-state size and position even while the window is
             // maximized or minimized, so closing while maximized stores the size it returns to.
             var restore = this.RestoreBounds;
