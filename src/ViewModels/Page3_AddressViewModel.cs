@@ -152,12 +152,10 @@ namespace ObneRel.ViewModels
                     IsBusy = true;
                     try
                     {
-                        // The finally block runs even when the import throws. The creation time is
-                        // still saved and the list is reloaded in that case.
+                        // The creation time is saved only when the import completes; the finally
+                        // block still reloads the list when it throws.
                         await ImportAddressAsync(AddressBookPath, csvPath, type, progress);
-                    }
-                    finally
-                    {
+
                         // 住所録作成時間
                         var fileInfo = new FileInfo(csvPath);
                         // This is the CSV file's own creation time on disk, not the time of the
@@ -173,7 +171,9 @@ namespace ObneRel.ViewModels
                         // In a custom format, "/" is the culture's date separator, so the stored
                         // text can differ between machines.
                         _settingsService.SaveSettings(Settings);
-
+                    }
+                    finally
+                    {
                         IsBusy = false;
 
                         // This call is not awaited, so the command completes before the list is
@@ -391,9 +391,7 @@ namespace ObneRel.ViewModels
                     try
                     {
                         await ImportYuseiAddressAsync(AddressBookPath, csvPath, progress);
-                    }
-                    finally
-                    {
+
                         // 住所録作成時間
                         var fileInfo = new FileInfo(csvPath);
                         DateTime creationTime = fileInfo.CreationTime;
@@ -405,7 +403,9 @@ namespace ObneRel.ViewModels
                         Settings = _settingsService.LoadSettings();
                         Settings.AddressBookCreationTime = creationTime.ToString("yyyy/MM/dd");
                         _settingsService.SaveSettings(Settings);
-
+                    }
+                    finally
+                    {
                         IsBusy = false;
 
                         LoadDataAsync();
