@@ -27,7 +27,7 @@ namespace ObneRel.ViewModels
         {
         }
 
-        public ObservableCollection<List_Worker> NewWokerData => Rows;
+        public ObservableCollection<List_Worker> NewWorkerData => Rows;
 
         // フリガナ検索の結果
         public ObservableCollection<List_Address> SearchAddressData { get; } = new ObservableCollection<List_Address>();

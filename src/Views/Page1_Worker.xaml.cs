@@ -43,7 +43,7 @@ public partial class Page1_Worker : Page
     {
         // ViewModelからUI要素へのアクセスを避けるため、
         // UIイベントであるこのメソッド内でItemsSourceを直接取得して操作します。
-        var collection = this.Dg_NewWokerData.ItemsSource as ObservableCollection<List_Worker>;
+        var collection = this.Dg_NewWorkerData.ItemsSource as ObservableCollection<List_Worker>;
         // The cast fails for any ItemsSource that is not an ObservableCollection of List_Worker,
         // and in that case the message is ignored.
         if (collection == null)
@@ -57,10 +57,10 @@ public partial class Page1_Worker : Page
         {
             // 選択状態にする
             var itemToSelect = collection[index];
-            Dg_NewWokerData.SelectedItem = itemToSelect;
+            Dg_NewWorkerData.SelectedItem = itemToSelect;
 
             // 念のためスクロールして見える位置へ移動
-            Dg_NewWokerData.ScrollIntoView(itemToSelect);
+            Dg_NewWorkerData.ScrollIntoView(itemToSelect);
         }
     }
     #endregion
@@ -136,7 +136,7 @@ public partial class Page1_Worker : Page
     private void Button_Click(object sender, RoutedEventArgs e)
     {
         // 編集中のセルをコミットさせて最新値を反映
-        Dg_NewWokerData.CommitEdit(DataGridEditingUnit.Row, true);
+        Dg_NewWorkerData.CommitEdit(DataGridEditingUnit.Row, true);
 
         var saveFileDialog = new CommonSaveFileDialog
         {
@@ -156,7 +156,7 @@ public partial class Page1_Worker : Page
             var sb = new StringBuilder();
             sb.AppendLine("申請種別,氏名,氏名ふりがな,生年月日,住所,工事立入者所属,作業内容,車両運転の有効期限,使用ゲートコード,税関交通区分コード,税関区域交通場所コード,税関区域立入理由コード");
 
-            foreach (var worker in viewModel.NewWokerData)
+            foreach (var worker in viewModel.NewWorkerData)
             {
                 // A value that contains a comma, quote or line break is quoted, so the columns of
                 // that row stay in place in the saved file.
@@ -201,7 +201,7 @@ public partial class Page1_Worker : Page
 
     #region 文字種を変換するドロップダウンメニューを表示
 
-    private void Dg_NewWokerData_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+    private void Dg_NewWorkerData_ContextMenuOpening(object sender, ContextMenuEventArgs e)
     {
         var dataGrid = sender as DataGrid;
         if (dataGrid == null) return;

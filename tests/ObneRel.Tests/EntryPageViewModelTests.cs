@@ -15,10 +15,10 @@ public sealed class EntryPageViewModelTests : ViewModelTestBase
         int? selectedRow = null;
         WeakReferenceMessenger.Default.Register<Page1_WorkerViewModel.SelectRowNoChangedMessage>(this, (r, m) => selectedRow = m.Value);
 
-        vm.NewWokerData.Add(new List_Worker { Name = "山田太郎", Company = "山田建設㈱" });
-        vm.NewWokerData.Add(new List_Worker { Name = "ｽｽﾞｷ", Kana = "ｽｽﾞｷ ｲﾁﾛｳ" });
-        vm.NewWokerData.Add(new List_Worker { Name = "佐藤花子" });
-        vm.NewWokerData[2].Address = "港区①";
+        vm.NewWorkerData.Add(new List_Worker { Name = "山田太郎", Company = "山田建設㈱" });
+        vm.NewWorkerData.Add(new List_Worker { Name = "ｽｽﾞｷ", Kana = "ｽｽﾞｷ ｲﾁﾛｳ" });
+        vm.NewWorkerData.Add(new List_Worker { Name = "佐藤花子" });
+        vm.NewWorkerData[2].Address = "港区①";
 
         Assert.Equal(new[] { "★1", "2", "★3" }, vm.CheckLog.Select(c => c.RowNumber));
         Assert.Equal(new[] { "工事立入者所属: ㈱", "", "住所: ①" }, vm.CheckLog.Select(c => c.Message));
@@ -29,10 +29,10 @@ public sealed class EntryPageViewModelTests : ViewModelTestBase
         // 列ヘッダーの右クリックメニューから
         Assert.True(vm.TryGetPropertyName("氏名ふりがな", out var property));
         vm.ConvertColumnToFullWidthCommand.Execute(property);
-        Assert.Equal("スズキ　イチロウ", vm.NewWokerData[1].Kana);
-        Assert.Equal("ｽｽﾞｷ", vm.NewWokerData[1].Name);
+        Assert.Equal("スズキ　イチロウ", vm.NewWorkerData[1].Kana);
+        Assert.Equal("ｽｽﾞｷ", vm.NewWorkerData[1].Name);
         vm.ConvertColumnToHalfWidthCommand.Execute(property);
-        Assert.Equal("ｽｽﾞｷ ｲﾁﾛｳ", vm.NewWokerData[1].Kana);
+        Assert.Equal("ｽｽﾞｷ ｲﾁﾛｳ", vm.NewWorkerData[1].Kana);
     }
 
     [Fact]
