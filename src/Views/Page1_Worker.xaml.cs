@@ -360,11 +360,11 @@ public partial class Page1_Worker : Page
         if (viewModel != null)
         {
             // CheckLogのCollectionChangedイベントにハンドラを登録
-            viewModel.CheckLog.CollectionChanged += KojiList_CollectionChanged;
+            viewModel.CheckLog.CollectionChanged += CheckLog_CollectionChanged;
         }
     }
 
-    private void KojiList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+    private void CheckLog_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
         // CollectionChangedが発生したタイミングではまだ描画が終わっていないので
         // タイマーで少し遅延させて描画が終わった後に幅を更新させる

@@ -74,14 +74,14 @@ namespace ObneRel.Views
             if (DataContext is Page2_VehicleViewModel viewModel)
             {
                 // コレクションの変更通知を監視
-                viewModel.CheckLog.CollectionChanged += KojiList_CollectionChanged;
+                viewModel.CheckLog.CollectionChanged += CheckLog_CollectionChanged;
             }
         }
 
         /// <summary>
         /// CheckLogにコレクションの変更があれば列幅を再計算する
         /// </summary>
-        private void KojiList_CollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        private void CheckLog_CollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             // Only Reset and Add are handled; a Remove or Replace leaves the column widths as they
             // were.
