@@ -13,7 +13,7 @@ namespace ObneRel.Models
         private int torokuCount;
         /// <summary>登録日</summary>
         [ObservableProperty]
-        private DateTime? torkuDate; 
+        private DateTime? torokuDate; 
         /// <summary>作業者数</summary>
         [ObservableProperty]
         private int userCount;
