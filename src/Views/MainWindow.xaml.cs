@@ -200,7 +200,7 @@ namespace ObneRel.Views
         {
             // A maximized or minimized state is stored as Normal, so the window never reopens
             // maximized or minimized.
-            var wINow = WindowState == WindowState.Maximized || WindowState == WindowState.Minimized ? WindowState.Normal : WindowState;
+            var stateToSave = WindowState == WindowState.Maximized || WindowState == WindowState.Minimized ? WindowState.Normal : WindowState;
             // RestoreBounds holds the normal-state size and position even while the window is
             // maximized or minimized, so closing while maximized stores the size it returns to.
             var restore = this.RestoreBounds;
@@ -211,7 +211,7 @@ namespace ObneRel.Views
             settings.WindowTop = restore.Top;
             settings.WindowWidth = restore.Width;
             settings.WindowHeight = restore.Height;
-            settings.WindowState = wINow;
+            settings.WindowState = stateToSave;
             _settingsService.SaveSettings(settings);
             base.OnClosing(e);
         }
