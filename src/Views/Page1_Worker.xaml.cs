@@ -234,27 +234,27 @@ public partial class Page1_Worker : Page
         // the fixed menu is shown.
         if (vm.TryGetPropertyName(columnHeaderText, out var propName))
         {
-            var convertAllMenu = new MenuItem();
-            convertAllMenu.Header = columnHeaderText + ": 半角→全角変換";
-            convertAllMenu.Command = vm.ConvertColumnToFullWidthCommand;
-            convertAllMenu.CommandParameter = propName;
-            convertAllMenu.Tag = "DynamicConvert"; // 識別用タグ
+            var fullWidthMenu = new MenuItem();
+            fullWidthMenu.Header = columnHeaderText + ": 半角→全角変換";
+            fullWidthMenu.Command = vm.ConvertColumnToFullWidthCommand;
+            fullWidthMenu.CommandParameter = propName;
+            fullWidthMenu.Tag = "DynamicConvert"; // 識別用タグ
 
             //アイコンカインド
-            convertAllMenu.Icon = new MaterialDesignThemes.Wpf.PackIcon()
+            fullWidthMenu.Icon = new MaterialDesignThemes.Wpf.PackIcon()
             {
                 Kind = MaterialDesignThemes.Wpf.PackIconKind.AlphabeticalVariantOff,
                 Foreground = (Brush)Application.Current.Resources["MaterialDesign.Brush.Primary"]
             };
 
-            var convertAllItemsMenu = new MenuItem();
-            convertAllItemsMenu.Header = columnHeaderText + ": 全角→半角変換";
-            convertAllItemsMenu.Command = vm.ConvertColumnToHalfWidthCommand;
-            convertAllItemsMenu.CommandParameter = propName;  // 引数に「プロパティ名（英字）」を渡す
-            convertAllItemsMenu.Tag = "DynamicConvert";
+            var halfWidthMenu = new MenuItem();
+            halfWidthMenu.Header = columnHeaderText + ": 全角→半角変換";
+            halfWidthMenu.Command = vm.ConvertColumnToHalfWidthCommand;
+            halfWidthMenu.CommandParameter = propName;  // 引数に「プロパティ名（英字）」を渡す
+            halfWidthMenu.Tag = "DynamicConvert";
 
             //アイコンカインド
-            convertAllItemsMenu.Icon = new MaterialDesignThemes.Wpf.PackIcon()
+            halfWidthMenu.Icon = new MaterialDesignThemes.Wpf.PackIcon()
             {
                 Kind = MaterialDesignThemes.Wpf.PackIconKind.AlphabeticalVariant,
                 Foreground = (Brush)Application.Current.Resources["MaterialDesign.Brush.Primary"]
@@ -262,8 +262,8 @@ public partial class Page1_Worker : Page
 
 
             // 列ヘッダー文字列の取得やメニュー表示制御のあと
-            contextMenu.Items.Insert(0, convertAllItemsMenu); // index=1
-            contextMenu.Items.Insert(0, convertAllMenu); // index=0
+            contextMenu.Items.Insert(0, halfWidthMenu); // index=1
+            contextMenu.Items.Insert(0, fullWidthMenu); // index=0
         }
         #endregion
     }

@@ -391,36 +391,36 @@ namespace ObneRel.Views
 
             // 列名に応じて、CommandParameter を実際のプロパティ名に設定
             // 全角変換用メニュー
-            MenuItem item1 = new MenuItem
+            MenuItem fullWidthMenu = new MenuItem
             {
                 Header = headerText + ": 半角→全角変換",
                 Command = viewModel.ConvertColumnToFullWidthCommand,
                 CommandParameter = propName, // ★実際に変換したいプロパティ名を渡す
                 Tag = "DynamicConvert"
             };
-            item1.Icon = new MaterialDesignThemes.Wpf.PackIcon()
+            fullWidthMenu.Icon = new MaterialDesignThemes.Wpf.PackIcon()
             {
                 Kind = MaterialDesignThemes.Wpf.PackIconKind.AlphabeticCircle,
                 Foreground = (Brush)Application.Current.Resources["MaterialDesign.Brush.Primary"]
             };
 
             // 半角変換用メニュー
-            MenuItem item2 = new MenuItem
+            MenuItem halfWidthMenu = new MenuItem
             {
                 Header = headerText + ": 全角→半角変換",
                 Command = viewModel.ConvertColumnToHalfWidthCommand,
                 CommandParameter = propName,
                 Tag = "DynamicConvert"
             };
-            item2.Icon = new MaterialDesignThemes.Wpf.PackIcon()
+            halfWidthMenu.Icon = new MaterialDesignThemes.Wpf.PackIcon()
             {
                 Kind = MaterialDesignThemes.Wpf.PackIconKind.NumericCircle,
                 Foreground = (Brush)Application.Current.Resources["MaterialDesign.Brush.Primary"]
             };
 
             // 動的に生成したものはContextMenuの上に出るのでここで表示位置を直す
-            contextMenu.Items.Insert(0, item2);
-            contextMenu.Items.Insert(0, item1);
+            contextMenu.Items.Insert(0, halfWidthMenu);
+            contextMenu.Items.Insert(0, fullWidthMenu);
         }
 
         /// <summary>
