@@ -308,9 +308,9 @@ namespace ObneRel.ViewModels
                     string id = fields[1];
 
                     // INSERT 実行
-                    ((System.Data.Common.DbParameter)pId).Value = id;
-                    ((System.Data.Common.DbParameter)pAddr).Value = addr;
-                    ((System.Data.Common.DbParameter)pKana).Value = kana;
+                    pId.Value = id;
+                    pAddr.Value = addr;
+                    pKana.Value = kana;
                     await insert.ExecuteNonQueryAsync(ct);
 
                     processed++;
@@ -503,9 +503,9 @@ namespace ObneRel.ViewModels
                     string id = fields[2];
 
                     // INSERT 実行
-                    ((System.Data.Common.DbParameter)pId).Value = id;
-                    ((System.Data.Common.DbParameter)pAddr).Value = addr;
-                    ((System.Data.Common.DbParameter)pKana).Value = kana;
+                    pId.Value = id;
+                    pAddr.Value = addr;
+                    pKana.Value = kana;
                     await insert.ExecuteNonQueryAsync(ct);
 
                     processed++;
