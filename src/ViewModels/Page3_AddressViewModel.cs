@@ -483,10 +483,10 @@ namespace ObneRel.ViewModels
                     // Cuts from the first full-width or half-width opening parenthesis to the end
                     // of the field, so "中央（１丁目）" becomes "中央". Rows that differ only in that note
                     // then produce the same address and are dropped as duplicates below.
-                    var rawAddr2 = System.Text.RegularExpressions.Regex.Replace(fields[8], @"[（(].*$", "");
+                    var town = System.Text.RegularExpressions.Regex.Replace(fields[8], @"[（(].*$", "");
 
                     // 完全な住所はこの三つを結合したもの
-                    string addr = fields[6] + fields[7] + rawAddr2;
+                    string addr = fields[6] + fields[7] + town;
 
                     // ─── (1) 完全アドレス(住所)の重複チェック ───
                     if (!seenAddresses.Add(addr))
@@ -496,8 +496,8 @@ namespace ObneRel.ViewModels
                         continue;
                     }
 
-                    var katakanaAddr1 = System.Text.RegularExpressions.Regex.Replace(fields[5], @"[（(].*$", "");
-                    string kana = fields[3] + fields[4] + katakanaAddr1;
+                    var townKana = System.Text.RegularExpressions.Regex.Replace(fields[5], @"[（(].*$", "");
+                    string kana = fields[3] + fields[4] + townKana;
                     // The postal row's ID comes from the third column, not the second as in the
                     // town master import.
                     string id = fields[2];
