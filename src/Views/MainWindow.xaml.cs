@@ -154,13 +154,13 @@ namespace ObneRel.Views
                 if (args.IsUpdateAvailable)
                 {
                     // UIスレッドで _notifications を更新
-                    Dispatcher.Invoke(new System.Action(() =>
+                    Dispatcher.Invoke(() =>
                     {
                         ((MainViewModel)DataContext).AddNotification();
 
                         // 一度だけ通知を出したいなら登録解除（または自アプリ側で抑止）
                         AutoUpdater.CheckForUpdateEvent -= OnCheckForUpdate;
-                    }));
+                    });
                 }
             }
         }

@@ -36,8 +36,7 @@ namespace ObneRel.Views
             // The build date comes from the write time of ObneRel.exe in the base directory; if
             // the file is missing, FileInfo reports a placeholder time instead of throwing.
             FileInfo fi = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ObneRel.exe"));
-            var str = $"Ver: {version}（Build: {fi.LastWriteTime:yyyy/MM/dd}）";
-            Txt_Version.Text = str;
+            Txt_Version.Text = $"Ver: {version}（Build: {fi.LastWriteTime:yyyy/MM/dd}）";
         }
 
         /// <summary>
